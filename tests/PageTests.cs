@@ -65,8 +65,10 @@ public class PageTests
     public void RunningManagerIsBroughtForwardNotStarted()
     {
         Form form = Open(true);
-        Process shell = Run("sh", "-c \"cp /bin/sleep LinkDeny; ./LinkDeny 60 >/dev/null & echo $!\"");
-        Process manager = Process.GetProcessById(int.Parse(shell.StandardOutput.ReadLine()));
+        Run("sh", "-c \"cp /bin/sleep LinkDeny; ./LinkDeny 60 &\"");
+        Process[] running = null;
+        for (int i = 0; i < 100 && (running = Process.GetProcessesByName("LinkDeny")).Length == 0; i++)
+            Thread.Sleep(50);
         try
         {
             ((Button)form.Controls[1].Controls[0]).PerformClick();
@@ -75,7 +77,7 @@ public class PageTests
         }
         finally
         {
-            manager.Kill();
+            running[0].Kill();
         }
     }
 }
