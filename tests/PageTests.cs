@@ -22,7 +22,7 @@ public class PageTests
 
     static Process Run(string file, string arguments)
     {
-        return Process.Start(new ProcessStartInfo(file, arguments) { WorkingDirectory = Folder, UseShellExecute = false, RedirectStandardOutput = true });
+        return Process.Start(new ProcessStartInfo(file, arguments) { WorkingDirectory = Folder, UseShellExecute = false });
     }
 
     // Opens the page as the stand-in IIS Manager does, with or without LinkDeny's key.
