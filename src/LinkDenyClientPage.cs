@@ -143,7 +143,11 @@ namespace LinkDenyClient
                         prox.StartInfo.WorkingDirectory = sapppath;
                         prox.StartInfo.FileName = sapppath + "\\LinkDeny.exe";
                         prox.Start();
+                        prox.Dispose();
                     }
+
+                    foreach (Process spp in wgexist)
+                        spp.Dispose();
                
 
             }
@@ -165,7 +169,7 @@ namespace LinkDenyClient
                     //LinkDeny
                     case 9:
                         //Look into the registry
-                        RegKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Melvevio\LinkDeny", true);
+                        RegKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Melvevio\LinkDeny", false);
 
                         if (RegKey == null)
                         {
