@@ -122,13 +122,9 @@ namespace LinkDenyClient
                     // from the install folder only when none is running.
                     if (wgexist.Length > 0)
                     {
-                        Process xx;
-
                         foreach (Process spp in wgexist)
                         {
-                            xx = spp;
-
-                            LinkDenyClientPage.SwitchToThisWindow((IntPtr)(xx.MainWindowHandle), true);
+                            LinkDenyClientPage.SwitchToThisWindow(spp.MainWindowHandle, true);
 
 
 
