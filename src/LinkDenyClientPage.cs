@@ -18,7 +18,7 @@ namespace LinkDenyClient
     /// </summary>
     class LinkDenyClientPage : P80ActManagerClientPage
     {
-        #region WinAPI___
+        #region WinAPI
         [DllImport("user32.dll")]
         public static extern void SwitchToThisWindow(IntPtr hWnd, bool fAltTab);
         #endregion
@@ -114,17 +114,17 @@ namespace LinkDenyClient
 
             public void OpenWG()
             {
-                Process[] wgexist;
+                Process[] running;
             
-                  wgexist = Process.GetProcessesByName("LinkDeny");
+                  running = Process.GetProcessesByName("LinkDeny");
 
                     // Only the first running process is brought forward. The manager is started
                     // from the install folder only when none is running.
-                    if (wgexist.Length > 0)
+                    if (running.Length > 0)
                     {
-                        foreach (Process spp in wgexist)
+                        foreach (Process process in running)
                         {
-                            LinkDenyClientPage.SwitchToThisWindow(spp.MainWindowHandle, true);
+                            LinkDenyClientPage.SwitchToThisWindow(process.MainWindowHandle, true);
 
 
 
@@ -133,17 +133,17 @@ namespace LinkDenyClient
                     }
                     else
                     {
-                        Process prox = new Process();
+                        Process manager = new Process();
                         // The working directory is the install folder, so relative paths in the
                         // manager resolve there.
-                        prox.StartInfo.WorkingDirectory = sapppath;
-                        prox.StartInfo.FileName = sapppath + "\\LinkDeny.exe";
-                        prox.Start();
-                        prox.Dispose();
+                        manager.StartInfo.WorkingDirectory = sapppath;
+                        manager.StartInfo.FileName = sapppath + "\\LinkDeny.exe";
+                        manager.Start();
+                        manager.Dispose();
                     }
 
-                    foreach (Process spp in wgexist)
-                        spp.Dispose();
+                    foreach (Process process in running)
+                        process.Dispose();
                
 
             }
